@@ -57,7 +57,7 @@ public class SoundControl : MonoBehaviour
         nowBGM = BGMname;
     }
 
-    static public void PlaySound(string SoundName, bool NoOverLay)
+    static public void PlaySound(string SoundName, bool NoOverLay = false)
     {
 
         for (int i = 0; i < MyTaps.Length; i++)
