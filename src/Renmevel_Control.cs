@@ -162,7 +162,7 @@ public class Renmevel_Control : MonoBehaviour {
             Par_Gas.Play();
 
             SwitchEXP("fly",null);
-            GameScript.GasCheckNum = GlobalVar.MyGas-2;
+            GameScript.GasCheckNum = Mathf.Max(1,GlobalVar.MyGas-2);
             GlobalVar.MyGas += 10;
 
             if(GlobalVar.MyGas > 21){
