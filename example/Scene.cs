@@ -155,7 +155,7 @@ public class Scene
 		Engine.Print($"gauge: {lit.Count} lit {string.Join(" ", lit.Select(s => s.spriteName).Distinct())}, frame blinking {game.UIgasFrame.GetComponent<TweenColor>().enabled}");
 		var clips = new[] { "fly", "idle", "charge", "double_charge", "die", "fall" }.Where(hero.animation.IsPlaying);
 		Engine.Print($"hero: {hero.transform.position} {string.Join(" ", clips)} face {hero.FaceModel.renderer.materials[0].mainTexture?.name}");
-		Engine.Print("devils: " + string.Join(" ", Engine.objects.Where(o => o.tag == "Enemy").Select(o => o.transform.position + (o.GetComponent<DevilControl>().HeadModel.renderer.material.mainTexture.name == "head1" ? " tinted" : ""))));
+		Engine.Print("devils: " + string.Join(" ", Engine.objects.Where(o => o.tag == "Enemy").Select(o => o.transform.position + (o.GetComponent<DevilControl>().HeadModel.renderer.material.mainTexture?.name == "head1" ? " tinted" : ""))));
 		Engine.Print("gas cans: " + string.Join(" ", Engine.objects.Where(o => o.tag == "Gas").Select(o => o.transform.position)));
 		Engine.Print("music: " + string.Join(" ", sound.BGMs.Where(b => b.gameObject.activeSelf).Select(b => b.gameObject.name)));
 		Engine.Print($"background: offset {background.renderer.material.mainTextureOffset} scale {background.transform.localScale}");

@@ -405,7 +405,8 @@ namespace UnityEngine
 		/// <summary>The top is left out; an empty range gives the bottom.</summary>
 		public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
 
-		public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
+		/// <summary>Both ends can come.</summary>
+		public static float Range(float min, float max) => min + random.Next(0x1000001) / (float)0x1000000 * (max - min);
 	}
 
 	public static class Mathf
