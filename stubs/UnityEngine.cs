@@ -454,16 +454,12 @@ namespace UnityEngine
 		public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
 	}
 
-	public struct Quaternion
-	{
-		public float x, y, z, w;
-	}
+	public struct Quaternion { }
 
 	public struct Color
 	{
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public override string ToString() => $"({r}, {g}, {b}, {a})";
 	}
 
 	public struct Rect
