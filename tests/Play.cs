@@ -46,13 +46,6 @@ public class Play
 	/// <summary>Starts the battle and waits until the hero has flown to his place.</summary>
 	public void Battle() => Do("click start", "wait 3.6");
 
-	/// <summary>Taps whenever the hero is below y = 0.</summary>
-	public void Fly(float seconds)
-	{
-		var end = Time.time + seconds;
-		while (Time.time < end) Do(hero.y < 0 ? "tap" : "wait 0.01");
-	}
-
 	/// <summary>Lets the hero fall to the game over and the panel count up.</summary>
 	public void Die() => Do("wait 8");
 }
