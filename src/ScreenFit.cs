@@ -2,12 +2,12 @@ using UnityEngine;
 
 public class ScreenFit : MonoBehaviour {
 	
-	private float Aspet = 1f;
+	private float Aspect = 1f;
 
 	// Use this for initialization
 	void Start () {
-		Aspet = (float)Screen.width*1f/(float)Screen.height*1f/1.5f;
+		Aspect = (float)Screen.width/Screen.height/1.5f;
 
-		transform.localScale = new Vector3(Aspet,1,1);
+		transform.localScale = new Vector3(Aspect,1,1);
 	}
 }
