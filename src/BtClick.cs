@@ -9,9 +9,9 @@ public class BtClick : MonoBehaviour {
 	private float OriY;
 	private float OriZ;
 	
-	private float AddVaule;
+	private float Wobble;
 	private float MyTime;
-	private float DownChache =1.5f;
+	private float WobbleDecay =1.5f;
 	
 	public Transform objTrans;
 	
@@ -36,16 +36,16 @@ public class BtClick : MonoBehaviour {
 	
 	void OnClick(){
 		// Clicks during a running wobble are ignored.
-		if (AddVaule <= 0) {
+		if (Wobble <= 0) {
 			if (btSound!=string.Empty) {
 				SoundControl.PlaySound(btSound, false);
 			}
 			
-			AddVaule = 1.0f;
+			Wobble = 1.0f;
 			MyTime = 0;
 			// Decay starts fast and slows by 1 per second toward 0.5, so the wobble ends after
 			// about 0.44 s.
-			DownChache = 2.5f;
+			WobbleDecay = 2.5f;
 			SentMsg = false;
 			ifClicked = true;
 		}
@@ -53,14 +53,14 @@ public class BtClick : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if (AddVaule > 0) {
-			AddVaule -= DownChache * Time.deltaTime;
-			if (DownChache > 0.5f) {
-				DownChache -= Time.deltaTime;
+		if (Wobble > 0) {
+			Wobble -= WobbleDecay * Time.deltaTime;
+			if (WobbleDecay > 0.5f) {
+				WobbleDecay -= Time.deltaTime;
 			}
 			MyTime += Time.deltaTime * 6.0f;
-			MyScaleX = OriX - Mathf.Sin(MyTime) * AddVaule * (0.5f + Mathf.Sin(MyTime) * 0.15f) * OriX;
-			MyScaleY = OriY - Mathf.Sin(MyTime) * AddVaule * (0.5f - Mathf.Sin(MyTime) * 0.15f) * OriY;
+			MyScaleX = OriX - Mathf.Sin(MyTime) * Wobble * (0.5f + Mathf.Sin(MyTime) * 0.15f) * OriX;
+			MyScaleY = OriY - Mathf.Sin(MyTime) * Wobble * (0.5f - Mathf.Sin(MyTime) * 0.15f) * OriY;
 			objTrans.localScale = new Vector3(MyScaleX, MyScaleY, OriZ);
 		} else {
 			// Runs once after the wobble ends; ifClicked keeps it from firing before any click.
