@@ -11,7 +11,7 @@ public class SoundControl : MonoBehaviour
     static GameObject MyAudioMan;
     static AudioClip[] MyTaps = null;
     static string CurrentName;
-    static float Chache;
+    static float SinceLastPlay;
     static string nowBGM;
 
     // Use this for initialization
@@ -31,8 +31,8 @@ public class SoundControl : MonoBehaviour
     {
 
         // Capped near 20 seconds so the counter cannot grow without bound.
-        if (Chache < 20f)
-            Chache += Time.deltaTime;
+        if (SinceLastPlay < 20f)
+            SinceLastPlay += Time.deltaTime;
 
         // Every 20th frame, only the BGM whose object name equals nowBGM stays active; SwitchBGM
         // takes effect at that check.
@@ -69,17 +69,17 @@ public class SoundControl : MonoBehaviour
                 if (NoOverLay == true)
                     value = MyTaps[i].length;
 
-                // A different name always plays; the same name plays again only after Chache
+                // A different name always plays; the same name plays again only after SinceLastPlay
                 // exceeds the gap, e.g. 0.2 seconds, or the full clip length when NoOverLay is
                 // set.
-                if (SoundName != CurrentName || Chache > value)
+                if (SoundName != CurrentName || SinceLastPlay > value)
                 {
                     // Each play spawns a new AudioMan instance, which must carry an AudioSource.
                     GameObject s = Instantiate(MyAudioMan) as GameObject;
                     s.GetComponent<AudioSource>().clip = MyTaps[i];
                     s.GetComponent<AudioSource>().Play();
                     CurrentName = SoundName;
-                    Chache = 0;
+                    SinceLastPlay = 0;
                 }
 
             }
