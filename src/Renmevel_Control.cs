@@ -43,11 +43,11 @@ public class Renmevel_Control : MonoBehaviour {
     private bool ifGetInPos = false;
     private int NowPath = 4;
 
-    private float GasChache = 0;
+    private float GasCooldown = 0;
     private bool ifCharge = false;
-    private float ChargeChache = 0;
+    private float ChargeCooldown = 0;
 
-    private float GasTakeChache = 0;
+    private float GasTakeCooldown = 0;
 
 	// Use this for initialization
 	void Start () {
@@ -118,8 +118,8 @@ public class Renmevel_Control : MonoBehaviour {
 
         inPos = false;
         ifCharge = false;
-        ChargeChache = 0;
-        GasTakeChache = 0;
+        ChargeCooldown = 0;
+        GasTakeCooldown = 0;
     }
 
     void SwitchEXP(string TarName,string LastName){
@@ -222,8 +222,8 @@ public class Renmevel_Control : MonoBehaviour {
 
         if(GlobalVar.ifGameStart){
             
-            if(GasChache > 0){
-                GasChache -= Time.deltaTime;
+            if(GasCooldown > 0){
+                GasCooldown -= Time.deltaTime;
             }
             
             
@@ -289,7 +289,7 @@ public class Renmevel_Control : MonoBehaviour {
                     if(NowExp != "fly"){
                         SwitchEXP("charge","idle");
                     }
-                    if(GasChache <= 0){
+                    if(GasCooldown <= 0){
                         SoundControl.PlaySound("jump");
                         ifCharge = true;
                         if(GlobalVar.MyGas > 0){
@@ -312,7 +312,7 @@ public class Renmevel_Control : MonoBehaviour {
                             Smoke[1].Play();
                         }
                         
-                        GasChache = 0.26f;
+                        GasCooldown = 0.26f;
                         GameScript.UIgasFrame.animation.Play();
 
                     }
@@ -322,7 +322,7 @@ public class Renmevel_Control : MonoBehaviour {
                         animation.CrossFade ("charge", 0.2f);
                     }
                 }
-                if(GasChache <= 0 && animation.IsPlaying ("double_charge")){
+                if(GasCooldown <= 0 && animation.IsPlaying ("double_charge")){
                     animation.CrossFade ("idle", 0.4f);
                 }
                 if(!animation.isPlaying){
