@@ -5,7 +5,7 @@ public class DestroySelf : MonoBehaviour {
 
 	public float AfterTime=0.5f;
 	public bool AfterPlayed=false;
-	private float CheckMe;
+	private float Age;
 	// Use this for initialization
 	void Start () {
 		if(!AfterPlayed)StartCoroutine ("DestroyMe");
@@ -16,8 +16,8 @@ public class DestroySelf : MonoBehaviour {
 	void Update () {
 		// Needs an AudioSource here; lives at least 0.5 s, then until the sound stops.
 		if(AfterPlayed){
-			CheckMe+=Time.deltaTime;
-			if( !gameObject.GetComponent<AudioSource>().isPlaying && CheckMe>0.5f){
+			Age+=Time.deltaTime;
+			if( !gameObject.GetComponent<AudioSource>().isPlaying && Age>0.5f){
 			Destroy (gameObject);
 			}
 		}
