@@ -35,8 +35,8 @@ public class GameControl : MonoBehaviour {
     private bool ifStarting = false;
     private bool ifWarning = false;
     
-    private float TempScore1;
-    private float TempScore2;
+    private float ShownScore;
+    private float ShownBest;
     
     private bool SendingMail = false;
     private int SendMailRetry = 0;
@@ -258,8 +258,7 @@ public class GameControl : MonoBehaviour {
         try
         {
             //async call send mail,if send complete,Completed event will call automatic
-            bool IfSuccess = EzSmtpMailer.SmtpMailer.Instance.SendMailAsync();
-            if (!IfSuccess)
+            if (!EzSmtpMailer.SmtpMailer.Instance.SendMailAsync())
             {
                 Debug.Log("setting parameter error");
                 SendMailRetry++;
@@ -325,7 +324,7 @@ public class GameControl : MonoBehaviour {
                             UIgas[i].spriteName = "ui17";
                         }
                         UIgasFrame.GetComponent<TweenColor>().enabled = false;
-                        UIgasFrame.color = new Color(1f,1f,1f,1f);
+                        UIgasFrame.color = Color.white;
                     }
                     ifWarning = false;
                 }
@@ -347,8 +346,8 @@ public class GameControl : MonoBehaviour {
                 UIHints.gameObject.SetActive(false);
                 if(Renmevel.transform.position.y < -6f && !UI_gameover.activeSelf){
 
-                    TempScore1 = 0;
-                    TempScore2 = 0;
+                    ShownScore = 0;
+                    ShownBest = 0;
 
                     if(ES2.Exists("system.mhm?tag=bestScore")){
                         GlobalVar.BestScore = ES2.Load<float>("system.mhm?tag=bestScore");
@@ -358,8 +357,8 @@ public class GameControl : MonoBehaviour {
                         ES2.Save(GlobalVar.BestScore,"system.mhm?tag=bestScore");
                     }
 					
-					GameOverScore.text = Mathf.FloorToInt(TempScore1).ToString("00000");
-                    GameOverBest.text = Mathf.FloorToInt(TempScore2).ToString("00000");
+					GameOverScore.text = Mathf.FloorToInt(ShownScore).ToString("00000");
+                    GameOverBest.text = Mathf.FloorToInt(ShownBest).ToString("00000");
 
                     SoundControl.SwitchBGM("lose");
 
@@ -409,15 +408,15 @@ public class GameControl : MonoBehaviour {
 						
 					}
 					
-					if(TempScore1 < GlobalVar.MyScore){
-						TempScore1 += Mathf.Max(1,(GlobalVar.MyScore-TempScore1)*0.03f);
+					if(ShownScore < GlobalVar.MyScore){
+						ShownScore += Mathf.Max(1,(GlobalVar.MyScore-ShownScore)*0.03f);
 					}
-					GameOverScore.text = Mathf.FloorToInt(TempScore1).ToString("00000");
+					GameOverScore.text = Mathf.FloorToInt(ShownScore).ToString("00000");
 
-					if(TempScore2 < GlobalVar.BestScore){
-						TempScore2 += Mathf.Max(1,(GlobalVar.BestScore-TempScore2)*0.03f);
+					if(ShownBest < GlobalVar.BestScore){
+						ShownBest += Mathf.Max(1,(GlobalVar.BestScore-ShownBest)*0.03f);
 					}
-					GameOverBest.text = Mathf.FloorToInt(TempScore2).ToString("00000");
+					GameOverBest.text = Mathf.FloorToInt(ShownBest).ToString("00000");
 					
 				}
 			}
