@@ -34,9 +34,11 @@ public static class ES2
 	public static void Delete(string identifier)
 	{
 		var file = Split(identifier, out var tag);
+		if (!File.Exists(file))
+			return;
 		if (tag == null)
 			File.Delete(file);
-		else if (File.Exists(file))
+		else
 		{
 			var values = Read(file);
 			values.Remove(tag);

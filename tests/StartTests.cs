@@ -36,6 +36,14 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ResetDataOnAFirstRunWithNoSaveFolderStillStarts()
+	{
+		var p = new Play(resetData: true, data: Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+		Assert.True(p.game.UIblack.activeSelf);
+		Assert.Equal(new[] { "title" }, MenuTests.Music(p));
+	}
+
+	[Fact]
 	public void EscapeQuits()
 	{
 		var p = new Play();
